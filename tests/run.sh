@@ -1,6 +1,6 @@
 #!/bin/bash
-# Builds the patcher, then runs it under mono as a user would, one case a job, each with a fresh
-# registry (MONO_REGISTRY_PATH) and Enter pressed at its prompts.
+# Builds the patcher, then runs it under mono as a user would, one case a job, in registries of
+# its own (MONO_REGISTRY_PATH) and with Enter pressed at its prompts.
 cd "$(dirname "$0")/.." || exit 1
 dotnet build -nologo -v q || exit 1
 exe=$PWD/bin/Debug/net48/Unity11hotfixPatcher.exe
@@ -30,11 +30,11 @@ check "no edition registered: nothing is installed" \
   '[[ $out == "Unity Pro Installation not found"* && $out != *stand-in* ]]'
 
 user=$(mktemp -d)
+export MONO_REGISTRY_PATH=$user/registry
 stubs/unitypro-install L /opt/unity-l
-cp -r "$exe" "$MONO_REGISTRY_PATH" stubs/UnityPro_V110_HF_PES_Adaptation2.exe "$user"
+cp "$exe" stubs/UnityPro_V110_HF_PES_Adaptation2.exe "$user"
 chmod -R a+rwX "$user"
-out=$(cd "$user" && MONO_REGISTRY_PATH=$user/${MONO_REGISTRY_PATH##*/} setpriv --reuid=nobody --regid=nogroup \
-  --clear-groups mono "$user/${exe##*/}" < /dev/null 2>&1); rc=$?
+out=$(cd "$user" && setpriv --reuid=nobody --regid=nogroup --clear-groups mono "$user/${exe##*/}" < /dev/null 2>&1); rc=$?
 check "not administrator: relaunches itself instead of patching" \
   '[[ $rc == 0 && $out == *"Usage is: mono"* && $out != *"New path"* && $out != *stand-in* ]]'
 
