@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.IO;
 using System.Security.Principal;
 using Microsoft.Win32;
 
