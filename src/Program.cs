@@ -40,11 +40,11 @@ namespace Unity11hotfixPatcher
                     return;
                 }
 
-                string tempPath = Environment.GetEnvironmentVariable("Path");
+                string currentPath = Environment.GetEnvironmentVariable("Path");
                 // The install folder goes first so its files are found before any same-named ones
                 // later on the search path. If the "Path" value is missing, the entry before the
                 // semicolon is empty.
-                string newPath = $"{unityProInstall.GetValue("Path")};{tempPath}";
+                string newPath = $"{unityProInstall.GetValue("Path")};{currentPath}";
 
                 Console.WriteLine("New path :" + newPath);
 
