@@ -60,12 +60,12 @@ namespace Unity11hotfixPatcher
 
                 try
                 {
-                    Process pp = new Process { EnableRaisingEvents = true, StartInfo = startInfo };
+                    Process installer = new Process { EnableRaisingEvents = true, StartInfo = startInfo };
 
-                    pp.Start();
+                    installer.Start();
                     // Blocks until the installer exits, so the console stays open during
                     // installation.
-                    pp.WaitForExit();
+                    installer.WaitForExit();
                 }
                 catch (Exception e)
                 {
